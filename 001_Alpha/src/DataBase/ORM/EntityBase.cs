@@ -1,0 +1,14 @@
+using Alpha.DataBase.MetaData;
+
+namespace Alpha.DataBase.ORM
+{
+    /// <summary>
+    /// Generic base for entity types; it carries no state or behaviour of its own.
+    /// </summary>
+    public class EntityBase<T>
+    {
+        public EntityBase()
+        {
+        }
+    }
+}
