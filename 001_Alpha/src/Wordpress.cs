@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Web;
 using Alpha.Log;
+using BlockMe.Model;
 
 namespace Alpha
 {
@@ -13,7 +14,7 @@ namespace Alpha
         private string description;
         private string siteBaseUrl;
         private string blogBaseUrl;
-        private List<WordpressUser> users;
+        private List<BlogUser> users;
 
         public string BlogTitle { get => blogTitle; set => blogTitle = value; }
         public string Description { get => description; set => description = value; }
@@ -22,6 +23,6 @@ namespace Alpha
         /// <summary>
         /// Users may be null until assigned; nothing here creates the list.
         /// </summary>
-        public List<WordpressUser> Users { get => users; set => users = value; }
+        public List<BlogUser> Users { get => users; set => users = value; }
     }
 }

@@ -1,4 +1,4 @@
-using Alpha.DataBase.MetaData;
+using Alpha.DataBase.ORM.Attributes;
 
 namespace Alpha.DataBase.ORM
 {
