@@ -86,6 +86,42 @@ namespace Alpha.DataBase
 
         public abstract void GenEntity(string objName,string filePath,string nameSpace);
 
+        /// <summary>
+        /// Runs every statement, with its parameters if it has any, on one connection inside one
+        /// transaction and returns the total of rows affected. When one fails, the transaction is
+        /// rolled back so that none stays, and the exception goes on to the caller.
+        /// </summary>
+        protected int ExecuteInTransaction(IEnumerable<KeyValuePair<string, DbParameter[]>> statements)
+        {
+            int result = 0;
+            using (DbConnection connection = BuildConnection(ConnectionString))
+            {
+                connection.Open();
+                DbTransaction transaction = connection.BeginTransaction();
+                try
+                {
+                    foreach (KeyValuePair<string, DbParameter[]> statement in statements)
+                    {
+                        DbCommand command = connection.CreateCommand();
+                        command.Transaction = transaction;
+                        command.CommandText = statement.Key;
+                        if (statement.Value != null)
+                        {
+                            command.Parameters.AddRange(statement.Value);
+                        }
+                        result += command.ExecuteNonQuery();
+                    }
+                    transaction.Commit();
+                }
+                catch
+                {
+                    transaction.Rollback();
+                    throw;
+                }
+            }
+            return result;
+        }
+
         public string ConnectionString
         {
             get { return connstring; }

@@ -19,6 +19,36 @@ namespace Alpha.DataBase
     {
         public MySQLProvider()
         {
+            // DATA_TYPE of information_schema's columns, mapped to the full name of the CLR type
+            // that GenEntity writes for it.
+            CLRTypeMapping["tinyint"] = "System.SByte";
+            CLRTypeMapping["smallint"] = "System.Int16";
+            CLRTypeMapping["mediumint"] = "System.Int32";
+            CLRTypeMapping["int"] = "System.Int32";
+            CLRTypeMapping["year"] = "System.Int32";
+            CLRTypeMapping["bigint"] = "System.Int64";
+            CLRTypeMapping["bit"] = "System.UInt64";
+            CLRTypeMapping["float"] = "System.Single";
+            CLRTypeMapping["double"] = "System.Double";
+            CLRTypeMapping["decimal"] = "System.Decimal";
+            CLRTypeMapping["date"] = "System.DateTime";
+            CLRTypeMapping["datetime"] = "System.DateTime";
+            CLRTypeMapping["timestamp"] = "System.DateTime";
+            CLRTypeMapping["time"] = "System.TimeSpan";
+            CLRTypeMapping["char"] = "System.String";
+            CLRTypeMapping["varchar"] = "System.String";
+            CLRTypeMapping["tinytext"] = "System.String";
+            CLRTypeMapping["text"] = "System.String";
+            CLRTypeMapping["mediumtext"] = "System.String";
+            CLRTypeMapping["longtext"] = "System.String";
+            CLRTypeMapping["enum"] = "System.String";
+            CLRTypeMapping["set"] = "System.String";
+            CLRTypeMapping["binary"] = "System.Byte[]";
+            CLRTypeMapping["varbinary"] = "System.Byte[]";
+            CLRTypeMapping["tinyblob"] = "System.Byte[]";
+            CLRTypeMapping["blob"] = "System.Byte[]";
+            CLRTypeMapping["mediumblob"] = "System.Byte[]";
+            CLRTypeMapping["longblob"] = "System.Byte[]";
         }
 
         public override string ParameterPrefix
@@ -164,6 +194,16 @@ namespace Alpha.DataBase
                 connection.Open();
                 return command.ExecuteNonQuery();
             }
+        }
+
+        public override int ExecuteNonQueryByTransaction(List<string> sql)
+        {
+            return ExecuteInTransaction(sql.Select(statement => new KeyValuePair<string, DbParameter[]>(statement, null)));
+        }
+
+        public override int ExecuteNonQueryByTransaction(Dictionary<string, DbParameter[]> sqlInfo)
+        {
+            return ExecuteInTransaction(sqlInfo);
         }
 
         public override DataTable ExecuteDataTable(string sql)
@@ -398,6 +438,8 @@ namespace Alpha.DataBase
                 strCodeBuilder.AppendLine("namespace " + nameSpace + " {");
 
                 MySqlParameter[] parameters = new MySqlParameter[reader.FieldCount];
+                strCodeBuilder.AppendLineWithTab("public class " + objName + " : EntityBase<" + objName + ">");
+                strCodeBuilder.AppendLineWithTab("{");
 
                 while (reader.Read())
                 {
@@ -405,12 +447,18 @@ namespace Alpha.DataBase
                     strType = reader.GetString(1);
                     strField = reader.GetString(2);
 
-
+                    string strClrType = CLRTypeMapping[strType];
+                    if (strIsNullIdentifier == "YES" && Type.GetType(strClrType).IsValueType)
+                    {
+                        strClrType += "?";
+                    }
+                    strCodeBuilder.AppendLineWithNTab("public " + strClrType + " " + strField + " { get; set; }", 2);
                 }
                 reader.Close();
                 connection.Close();
+                strCodeBuilder.AppendLineWithTab("}");
                 strCodeBuilder.AppendLine("}");
-
+                System.IO.File.WriteAllText(filePath, strCodeBuilder.ToString());
             }
 
         }
