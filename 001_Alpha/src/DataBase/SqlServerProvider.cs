@@ -14,6 +14,14 @@ namespace Alpha.DataBase
     {
         #region IDBProvider 成员
 
+        /// <summary>
+        /// SQL Server takes "@name" parameters, not "?name".
+        /// </summary>
+        public override string ParameterPrefix
+        {
+            get { return "@"; }
+        }
+
         public override DataAdapter BuildAdapter()
         {
             return new SqlDataAdapter();
