@@ -61,10 +61,9 @@ namespace Alpha
             {
                 return isWeb;
             }
-            // Any assignment sets the flag to true, whatever the value given.
             internal set
             {
-                isWeb = true;
+                isWeb = value;
             }
         }
         #endregion
@@ -94,11 +93,14 @@ namespace Alpha
 
                 xw.WriteStartElement("AppSettings");
                 {
-                    // Each setting becomes an element named by its key, so a key must be a valid
-                    // XML name.
+                    // Each setting becomes an add element with key and value attributes, as
+                    // GetConfigInstance reads it, so any string can be a key.
                     foreach (var setting in configInstance.AppSettings)
                     {
-                        xw.WriteElementString(setting.Key, setting.Value);
+                        xw.WriteStartElement("add");
+                        xw.WriteAttributeString("key", setting.Key);
+                        xw.WriteAttributeString("value", setting.Value);
+                        xw.WriteEndElement();
                     }
                 }
                 xw.WriteEndElement();
@@ -111,7 +113,7 @@ namespace Alpha
 
         public static void ModifyConfigFile(string filePath, AlphaConfiguration modifiedInstance)
         {
-
+            CreateConfigFile(filePath, modifiedInstance);
         }
 
         public static AlphaConfiguration GetConfigInstance()
@@ -144,8 +146,6 @@ namespace Alpha
                             else
                             {
                                 flag2 = false;
-                                // The setter ignores its value, so IsWeb stays false here only
-                                // because it started false.
                                 _instance.IsWeb = false;
                             }
                         }

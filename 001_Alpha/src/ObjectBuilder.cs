@@ -55,7 +55,7 @@ namespace Alpha
             }
 
             // A missing key makes this return default(T), and nothing is cached.
-            classFullName = AlphaConfiguration.GetConfigInstance().AppSettings[className];
+            AlphaConfiguration.GetConfigInstance().AppSettings.TryGetValue(className, out classFullName);
 
             if (classFullName != null)
             {
@@ -93,7 +93,7 @@ namespace Alpha
 
                     if (t.IsGenericType)
                     {
-                        targetType.MakeGenericType(targetType.GetGenericArguments());
+                        targetType = targetType.MakeGenericType(t.GetGenericArguments());
                     }
 
                     // Because of params, a call with no arguments passes an empty array, not null,
