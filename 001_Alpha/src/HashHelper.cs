@@ -38,7 +38,7 @@ namespace Alpha
                                  0x0001ffff, 0x0003ffff, 0x0007ffff, 0x000fffff,
                                  0x001fffff, 0x003fffff, 0x007fffff, 0x00ffffff,
                                  0x01ffffff, 0x03ffffff, 0x07ffffff, 0x0fffffff,
-                                 0x1fffffff, 0x3fffffff, 0x7fffffff };
+                                 0x1fffffff, 0x3fffffff, 0x7fffffff, unchecked((int)0xffffffff) };
             return (int)mask_array[length - 1];
         }
 

@@ -84,7 +84,7 @@ namespace Alpha
         }
 
         /// <summary>
-        /// Null or empty returns false; only a non-empty, all-whitespace string returns true.
+        /// Null, empty and all-whitespace strings return true.
         /// </summary>
         public static bool IsNullOrEmptyAfterTrim(this string str)
         {
@@ -92,7 +92,7 @@ namespace Alpha
             {
                 return str.Trim().IsNullOrEmpty();
             }
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -202,9 +202,8 @@ namespace Alpha
         /// <returns></returns>
         public static bool IsGuid(this string str)
         {
-            // The pattern has no anchors, so any string that contains a GUID-shaped run matches; a
-            // null str throws.
-            return Regex.IsMatch(str, @"[a-fA-F0-9]{8}(-[a-fA-F0-9]{4}){3}-[a-fA-F0-9]{12}", RegexOptions.IgnoreCase);
+            // The pattern is anchored, so the whole string must be the GUID; a null str throws.
+            return Regex.IsMatch(str, @"\A[a-fA-F0-9]{8}(-[a-fA-F0-9]{4}){3}-[a-fA-F0-9]{12}\z", RegexOptions.IgnoreCase);
         }
 
         /// <summary>
