@@ -76,17 +76,7 @@ namespace Alpha.DataBase
         /// </summary>
         public override DbDataReader ExecuteDataReader(string connectionString, string sql, DbParameter[] paramters, CommandBehavior behavior)
         {
-            var conn = new SqliteConnection(connectionString);
-
-            conn.Open();
-            var cmd = new SqliteCommand(sql, conn);
-
-            if (paramters != null)
-            {
-                cmd.Parameters.AddRange(paramters);
-            }
-
-            return cmd.ExecuteReader(behavior);
+            return OpenCommand(new SqliteConnection(connectionString), sql, paramters).ExecuteReader(behavior);
         }
 
         public override int ExecuteNonQuery(string sql)
@@ -113,15 +103,7 @@ namespace Alpha.DataBase
         {
             using (var conn = new SqliteConnection(connectionString))
             {
-                conn.Open();
-                var cmd = new SqliteCommand(sql, conn);
-
-                if (parameters != null)
-                {
-                    cmd.Parameters.AddRange(parameters);
-                }
-
-                return cmd.ExecuteNonQuery();
+                return OpenCommand(conn, sql, parameters).ExecuteNonQuery();
             }
         }
 
@@ -155,16 +137,7 @@ namespace Alpha.DataBase
             DataTable result = new DataTable();
             using (var conn = new SqliteConnection(connectionString))
             {
-                conn.Open();
-
-                var cmd = new SqliteCommand(sql, conn);
-
-                if (parameters != null)
-                {
-                    cmd.Parameters.AddRange(parameters);
-                }
-
-                var da = new SqliteDataAdapter(cmd);
+                var da = new SqliteDataAdapter(OpenCommand(conn, sql, parameters));
                 da.Fill(result);
             }
             return result;
@@ -198,15 +171,7 @@ namespace Alpha.DataBase
             object result = null;
             using (var conn = new SqliteConnection(connectionString))
             {
-                conn.Open();
-                var cmd = new SqliteCommand(sql, conn);
-
-                if (parameters != null)
-                {
-                    cmd.Parameters.AddRange(parameters);
-                }
-
-                result = cmd.ExecuteScalar();
+                result = OpenCommand(conn, sql, parameters).ExecuteScalar();
                 if (result == null || result == DBNull.Value) return null;
             }
             return result;
@@ -227,15 +192,7 @@ namespace Alpha.DataBase
 
             using (var conn = new SqliteConnection(connectionString))
             {
-                conn.Open();
-
-                var cmd = new SqliteCommand(sql, conn);
-
-                if (parameters != null)
-                {
-                    cmd.Parameters.AddRange(parameters);
-                }
-
+                var cmd = OpenCommand(conn, sql, parameters);
                 cmd.ExecuteNonQuery();
 
                 cmd.CommandText = "select last_insert_rowid()";
@@ -286,6 +243,23 @@ namespace Alpha.DataBase
         public override void GenEntity(string objName, string filePath, string nameSpace)
         {
             throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Opens the connection and gives a command on it carrying the parameters; a null array is
+        /// taken as none.
+        /// </summary>
+        static SqliteCommand OpenCommand(SqliteConnection conn, string sql, DbParameter[] parameters)
+        {
+            conn.Open();
+            var cmd = new SqliteCommand(sql, conn);
+
+            if (parameters != null)
+            {
+                cmd.Parameters.AddRange(parameters);
+            }
+
+            return cmd;
         }
     }
 }
