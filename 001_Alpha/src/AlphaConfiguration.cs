@@ -27,7 +27,7 @@ namespace Alpha
         /// </summary>
         public static string ConfigFilePath { get { return "alpha.config"; } }
         static readonly object syncObj = new object();
-        private static AlphaConfiguration _instance = null;
+        private static volatile AlphaConfiguration _instance = null;
         #endregion
 
         #region ==== 公开属性 ====
@@ -128,7 +128,9 @@ namespace Alpha
                         // Without a resolver, external entities and DTDs in the file are not
                         // fetched.
                         document.XmlResolver = null;
-                        _instance = new AlphaConfiguration();
+                        // Built in a local and published only when loaded, so another thread never
+                        // sees a half-built instance and a failed load is not kept.
+                        AlphaConfiguration instance = new AlphaConfiguration();
                         bool flag1 = false;
                         bool flag2 = false;
 
@@ -141,12 +143,12 @@ namespace Alpha
                             {
                                 flag1 = System.IO.File.Exists(System.Web.HttpContext.Current.Server.MapPath("~/" + ConfigFilePath));
                                 flag2 = true;
-                                _instance.IsWeb = true;
+                                instance.IsWeb = true;
                             }
                             else
                             {
                                 flag2 = false;
-                                _instance.IsWeb = false;
+                                instance.IsWeb = false;
                             }
                         }
 
@@ -164,27 +166,28 @@ namespace Alpha
                             // Values are read by position, not name; reordering the elements would
                             // load the wrong settings.
                             XmlNode DataAccessProvidersConfig = document.DocumentElement.FirstChild.FirstChild;
-                            _instance.ConnectionString = DataAccessProvidersConfig.InnerText;
-                            _instance.DBProvider = document.DocumentElement.FirstChild.ChildNodes[1].InnerText;
-                            _instance.DBProviderAssembly = document.DocumentElement.FirstChild.ChildNodes[2].InnerText;
+                            instance.ConnectionString = DataAccessProvidersConfig.InnerText;
+                            instance.DBProvider = document.DocumentElement.FirstChild.ChildNodes[1].InnerText;
+                            instance.DBProviderAssembly = document.DocumentElement.FirstChild.ChildNodes[2].InnerText;
                             // bool.Parse throws unless the text is "True" or "False" in any case,
                             // as written by CreateConfigFile.
-                            _instance.UseCache = bool.Parse(document.DocumentElement.FirstChild.ChildNodes[3].InnerText);
+                            instance.UseCache = bool.Parse(document.DocumentElement.FirstChild.ChildNodes[3].InnerText);
 
 
                             // Expects children with key and value attributes; a missing attribute
                             // throws NullReferenceException.
                             foreach (XmlNode childNode in document.DocumentElement.SelectNodes("//AppSettings")[0].ChildNodes)
                             {
-                                _instance.AppSettings.Add(childNode.Attributes["key"].Value, childNode.Attributes["value"].Value);
+                                instance.AppSettings.Add(childNode.Attributes["key"].Value, childNode.Attributes["value"].Value);
                             }
                         }
                         else
                         {
                             // Returns null when no file is found, and the next call searches
                             // again.
-                            _instance = null;
+                            instance = null;
                         }
+                        _instance = instance;
                     }
 
                 }

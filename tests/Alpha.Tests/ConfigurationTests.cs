@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Alpha.DataBase;
 using Alpha.Log;
 using BlockMe.Model;
@@ -42,6 +46,39 @@ namespace Alpha.Tests
                 AlphaConfiguration read = WorkingFolder.Reload();
                 Assert.Equal("Data Source=new.db", read.ConnectionString);
                 Assert.Equal("dark", read.AppSettings["Theme"]);
+            }
+        }
+
+        [Fact]
+        public void AFileThatFailsToLoadIsReadAgainOnTheNextCall()
+        {
+            using (new WorkingFolder())
+            {
+                File.WriteAllText(AlphaConfiguration.ConfigFilePath, "<AlphaConfiguration><DataAccessProvidersConfig><ConnectionString>Data Source=a.db</ConnectionString>"
+                    + "<DBProvider /><DBProviderAssembly /><UseCache>yes</UseCache></DataAccessProvidersConfig><AppSettings /></AlphaConfiguration>");
+                Assert.Throws<FormatException>(() => AlphaConfiguration.GetConfigInstance());
+
+                AlphaConfiguration.CreateConfigFile(AlphaConfiguration.ConfigFilePath, new AlphaConfiguration { ConnectionString = "Data Source=b.db" });
+                Assert.Equal("Data Source=b.db", AlphaConfiguration.GetConfigInstance().ConnectionString);
+            }
+        }
+
+        [Fact]
+        public void ThreadsOnFirstUseAllSeeTheLoadedSettings()
+        {
+            using (new WorkingFolder(new AlphaConfiguration { ConnectionString = "Data Source=blog.db" }))
+            {
+                for (int round = 0; round < 200; round++)
+                {
+                    WorkingFolder.Forget();
+                    Barrier start = new Barrier(4);
+                    Task<string>[] reads = Enumerable.Range(0, 4).Select(i => Task.Factory.StartNew(() =>
+                    {
+                        start.SignalAndWait();
+                        return AlphaConfiguration.GetConfigInstance().ConnectionString;
+                    }, TaskCreationOptions.LongRunning)).ToArray();
+                    Assert.All(reads, read => Assert.Equal("Data Source=blog.db", read.Result));
+                }
             }
         }
 

@@ -38,8 +38,16 @@ namespace Alpha.Tests
         /// </summary>
         public static AlphaConfiguration Reload()
         {
-            typeof(AlphaConfiguration).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Forget();
             return AlphaConfiguration.GetConfigInstance();
+        }
+
+        /// <summary>
+        /// Clears the shared instance, so the next GetConfigInstance is a first use.
+        /// </summary>
+        public static void Forget()
+        {
+            typeof(AlphaConfiguration).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public void Dispose()
