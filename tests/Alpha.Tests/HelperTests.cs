@@ -188,5 +188,26 @@ namespace Alpha.Tests
                 Assert.Equal(expected, File.ReadAllBytes("app.log"));
             }
         }
+
+        [Fact]
+        public void LinesLoggedWhileAnotherThreadClosesAreAllWritten()
+        {
+            using (new WorkingFolder())
+            {
+                ILog log = LogManager.GetLog();
+                Thread closer = new Thread(() =>
+                {
+                    for (int i = 0; i < 2000; i++)
+                    {
+                        log.Close();
+                    }
+                });
+                closer.Start();
+                Parallel.For(0, 20000, i => log.Log("line " + i));
+                closer.Join();
+                log.Close();
+                Assert.Equal(Enumerable.Range(0, 20000).Select(i => "line " + i).OrderBy(line => line), File.ReadAllLines("app.log").OrderBy(line => line));
+            }
+        }
     }
 }

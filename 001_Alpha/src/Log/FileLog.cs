@@ -23,14 +23,17 @@ namespace Alpha.Log
 
         public void Log(string line)
         {
-            // The check runs outside the lock; Open checks again under the lock so the file is
-            // opened once.
-            if (!isOpen)
+            // Holds the lock that Open and Close take, so a line is never written to a writer
+            // that another thread is closing, and lines from several threads do not mix.
+            lock (syncObj)
             {
-                Open();
+                if (!isOpen)
+                {
+                    Open();
+                }
+                writer.WriteLine(line);
+                writer.Flush();
             }
-            writer.WriteLine(line);
-            writer.Flush();
         }
 
         public void Open()
