@@ -168,6 +168,32 @@ namespace Alpha.Tests
             Assert.Equal(Enumerable.Range(0, 20000).Sum(i => (long)i), total);
             Assert.Empty(queue);
         }
+
+        [Fact]
+        public void ReadsDuringWritesFindTheKeysThatStay()
+        {
+            ThreadSafeDictionary<int, int> dictionary = new ThreadSafeDictionary<int, int>();
+            dictionary.Add(0, 0);
+            int misses = 0;
+            Thread writer = new Thread(() =>
+            {
+                for (int i = 1; i < 2000000 && misses == 0; i++)
+                {
+                    dictionary.Add(i, i);
+                    dictionary.Remove(i);
+                }
+            });
+            writer.Start();
+            while (writer.IsAlive)
+            {
+                int value;
+                if (!dictionary.TryGetValue(0, out value) || !dictionary.ContainsKey(0))
+                {
+                    Interlocked.Increment(ref misses);
+                }
+            }
+            Assert.Equal(0, misses);
+        }
     }
 
     public class FileLogTests

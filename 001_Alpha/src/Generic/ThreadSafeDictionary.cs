@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Alpha.Generic
 {
     /// <summary>
-    /// Dictionary wrapper where writes hold a private lock and reads go straight to the inner
-    /// dictionary.
+    /// Dictionary wrapper where writes and key lookups hold a private lock; Keys, Values, Count
+    /// and enumeration go straight to the inner dictionary.
     /// </summary>
     public class ThreadSafeDictionary<K, V> : IDictionary<K, V>
     {
@@ -39,7 +39,8 @@ namespace Alpha.Generic
 
         public bool ContainsKey(K key)
         {
-            return imp.ContainsKey(key);
+            lock (syncObj)
+                return imp.ContainsKey(key);
         }
 
         public ICollection<K> Keys
@@ -67,7 +68,8 @@ namespace Alpha.Generic
 
         public bool TryGetValue(K key, out V value)
         {
-            return imp.TryGetValue(key, out value);
+            lock (syncObj)
+                return imp.TryGetValue(key, out value);
         }
 
         public ICollection<V> Values
@@ -86,7 +88,8 @@ namespace Alpha.Generic
         {
             get
             {
-                return imp[key];
+                lock (syncObj)
+                    return imp[key];
 
             }
             set
@@ -117,7 +120,8 @@ namespace Alpha.Generic
         /// </summary>
         public bool Contains(KeyValuePair<K, V> item)
         {
-            return imp.ContainsKey(item.Key);
+            lock (syncObj)
+                return imp.ContainsKey(item.Key);
         }
 
         public void CopyTo(KeyValuePair<K, V>[] array, int arrayIndex)
