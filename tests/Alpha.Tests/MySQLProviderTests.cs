@@ -95,7 +95,7 @@ namespace Alpha.Tests
             entitySchema.ExecuteNonQuery("create table article (id int not null primary key, title varchar(100) not null, views bigint null, posted datetime null, body blob null)");
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cs");
 
-            Provider("information_schema").GenEntity("alpha_entity", file, "Generated");
+            Provider("information_schema").GenEntity("article", file, "Generated");
 
             CompilerParameters options = new CompilerParameters { GenerateInMemory = true };
             options.ReferencedAssemblies.Add("System.dll");
@@ -105,7 +105,7 @@ namespace Alpha.Tests
             File.Delete(file);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
 
-            Type entity = results.CompiledAssembly.GetType("Generated.alpha_entity");
+            Type entity = results.CompiledAssembly.GetType("Generated.article");
             Assert.Equal(typeof(EntityBase<>).MakeGenericType(entity), entity.BaseType);
             Assert.Equal(typeof(int), entity.GetProperty("id").PropertyType);
             Assert.Equal(typeof(string), entity.GetProperty("title").PropertyType);

@@ -410,9 +410,8 @@ namespace Alpha.DataBase
             {
                 connection.Open();
                 MySqlCommand command = connection.CreateCommand();
-                // Filters by TABLE_SCHEMA, so objName is matched as a database name and rows for
-                // all its tables come back.
-                command.CommandText = "select IS_NULLABLE,DATA_TYPE,COLUMN_NAME from columns  where TABLE_SCHEMA=@objName";
+                // objName is the table whose columns become the entity's properties.
+                command.CommandText = "select IS_NULLABLE,DATA_TYPE,COLUMN_NAME from columns  where TABLE_NAME=@objName";
                 command.Parameters.AddWithValue("@objName", objName);
                 MySqlDataReader reader = command.ExecuteReader();
                 // With no matching columns the method returns before building any output.
