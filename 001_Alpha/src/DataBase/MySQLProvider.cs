@@ -113,7 +113,16 @@ namespace Alpha.DataBase
             MySqlCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             conn.Open();
-            return cmd.ExecuteReader(behavior);
+            try
+            {
+                return cmd.ExecuteReader(behavior);
+            }
+            catch
+            {
+                // Nothing will dispose a reader, so the opened connection is closed here.
+                conn.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
@@ -134,7 +143,16 @@ namespace Alpha.DataBase
 
             conn.Open();
 
-            return cmd.ExecuteReader(behavior);
+            try
+            {
+                return cmd.ExecuteReader(behavior);
+            }
+            catch
+            {
+                // Nothing will dispose a reader, so the opened connection is closed here.
+                conn.Dispose();
+                throw;
+            }
         }
 
         public override int ExecuteNonQuery(string sql)

@@ -76,7 +76,17 @@ namespace Alpha.DataBase
         /// </summary>
         public override DbDataReader ExecuteDataReader(string connectionString, string sql, DbParameter[] paramters, CommandBehavior behavior)
         {
-            return OpenCommand(new SqliteConnection(connectionString), sql, paramters).ExecuteReader(behavior);
+            var conn = new SqliteConnection(connectionString);
+            try
+            {
+                return OpenCommand(conn, sql, paramters).ExecuteReader(behavior);
+            }
+            catch
+            {
+                // Nothing will dispose a reader, so the opened connection is closed here.
+                conn.Dispose();
+                throw;
+            }
         }
 
         public override int ExecuteNonQuery(string sql)

@@ -91,7 +91,16 @@ namespace Alpha.DataBase
                 }
             }
 
-            return cmd.ExecuteReader(behavior);
+            try
+            {
+                return cmd.ExecuteReader(behavior);
+            }
+            catch
+            {
+                // Nothing will dispose a reader, so the opened connection is closed here.
+                conn.Dispose();
+                throw;
+            }
         }
 
         public override int ExecuteNonQuery(string sql)
