@@ -270,9 +270,8 @@ namespace Alpha.DataBase
         }
 
         /// <summary>
-        /// Runs the statement and then reads SCOPE_IDENTITY on the same command and open
-        /// connection, so the identity comes from this insert's scope. Returns 0 when there is no
-        /// identity or the value does not fit in a uint.
+        /// Runs the statement and SCOPE_IDENTITY in one batch, so the identity comes from this
+        /// insert's scope. Returns 0 when there is no identity or the value does not fit in a uint.
         /// </summary>
         public override uint ExecuteAndReturnID(string connectionString, string sql, DbParameter[] parameters)
         {
@@ -292,10 +291,8 @@ namespace Alpha.DataBase
                     }
                 }
 
-                cmd.ExecuteNonQuery();
-
-                // Reuses the command, so its parameters stay attached to the identity query.
-                cmd.CommandText = "select SCOPE_IDENTITY()";
+                // A later batch is a new scope, where SCOPE_IDENTITY() would be NULL.
+                cmd.CommandText = sql + ";select SCOPE_IDENTITY()";
                 object temp = null;
                 temp = cmd.ExecuteScalar();
                 if (temp != null)
