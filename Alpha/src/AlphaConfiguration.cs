@@ -131,30 +131,29 @@ namespace Alpha
                         // Built in a local and published only when loaded, so another thread never
                         // sees a half-built instance and a failed load is not kept.
                         AlphaConfiguration instance = new AlphaConfiguration();
-                        bool flag1 = false;
-                        bool flag2 = false;
+                        bool useWebPath = false;
 
                         // The working-directory file is tried first; the web path is tried only
                         // when it is missing.
-                        flag1 = System.IO.File.Exists(System.Environment.CurrentDirectory + System.IO.Path.AltDirectorySeparatorChar + ConfigFilePath);
-                        if (!flag1)
+                        bool configFound = System.IO.File.Exists(System.Environment.CurrentDirectory + System.IO.Path.AltDirectorySeparatorChar + ConfigFilePath);
+                        if (!configFound)
                         {
                             if (System.Web.HttpContext.Current != null)
                             {
-                                flag1 = System.IO.File.Exists(System.Web.HttpContext.Current.Server.MapPath("~/" + ConfigFilePath));
-                                flag2 = true;
+                                configFound = System.IO.File.Exists(System.Web.HttpContext.Current.Server.MapPath("~/" + ConfigFilePath));
+                                useWebPath = true;
                                 instance.IsWeb = true;
                             }
                             else
                             {
-                                flag2 = false;
+                                useWebPath = false;
                                 instance.IsWeb = false;
                             }
                         }
 
-                        if (flag1)
+                        if (configFound)
                         {
-                            if (!flag2)
+                            if (!useWebPath)
                             {
                                 document.Load(System.Environment.CurrentDirectory + System.IO.Path.AltDirectorySeparatorChar + ConfigFilePath);
                             }
@@ -165,8 +164,7 @@ namespace Alpha
 
                             // Values are read by position, not name; reordering the elements would
                             // load the wrong settings.
-                            XmlNode DataAccessProvidersConfig = document.DocumentElement.FirstChild.FirstChild;
-                            instance.ConnectionString = DataAccessProvidersConfig.InnerText;
+                            instance.ConnectionString = document.DocumentElement.FirstChild.FirstChild.InnerText;
                             instance.DBProvider = document.DocumentElement.FirstChild.ChildNodes[1].InnerText;
                             instance.DBProviderAssembly = document.DocumentElement.FirstChild.ChildNodes[2].InnerText;
                             // bool.Parse throws unless the text is "True" or "False" in any case,
