@@ -39,14 +39,14 @@ namespace Alpha
             {
                 Type[] genericTypes = t.GetGenericArguments();
                 className = t.Name.Replace("`" + genericTypes.Length, "<{0}>");
-                string typeMatrix = genericTypes[0].FullName;
+                string typeArguments = genericTypes[0].FullName;
 
                 for (int i = 1; i < genericTypes.Length; i++)
                 {
-                    typeMatrix = typeMatrix + "," + genericTypes[i].FullName;
+                    typeArguments = typeArguments + "," + genericTypes[i].FullName;
                 }
 
-                className = string.Format(className, typeMatrix);
+                className = string.Format(className, typeArguments);
             }
             else
             {
@@ -63,15 +63,15 @@ namespace Alpha
                 // Without '|', the type is looked up in the executing assembly.
                 if (classFullName.Contains("|"))
                 {
-                    string dll = classFullName.Substring(0, classFullName.IndexOf("|"));
-                    string pkg = classFullName.Substring(classFullName.IndexOf("|") + 1);
-                    Assembly asmly = null;
+                    string typeName = classFullName.Substring(0, classFullName.IndexOf("|"));
+                    string assemblyFile = classFullName.Substring(classFullName.IndexOf("|") + 1);
+                    Assembly assembly = null;
 
                     // Loaded assemblies are cached by file name, so each file is loaded once per
                     // process.
-                    if (assemblyBuffer.ContainsKey(pkg))
+                    if (assemblyBuffer.ContainsKey(assemblyFile))
                     {
-                        asmly = assemblyBuffer[pkg];
+                        assembly = assemblyBuffer[assemblyFile];
                     }
                     else
                     {
@@ -79,17 +79,17 @@ namespace Alpha
                         // current directory, which depends on how the process was started.
                         if (AlphaConfiguration.GetConfigInstance().IsWeb)
                         {
-                            asmly = Assembly.LoadFrom(HttpContext.Current.Server.MapPath("~/Bin" + Path.DirectorySeparatorChar + pkg));
+                            assembly = Assembly.LoadFrom(HttpContext.Current.Server.MapPath("~/Bin" + Path.DirectorySeparatorChar + assemblyFile));
                         }
                         else
                         {
-                            asmly = Assembly.LoadFrom(Environment.CurrentDirectory + Path.DirectorySeparatorChar + pkg);
+                            assembly = Assembly.LoadFrom(Environment.CurrentDirectory + Path.DirectorySeparatorChar + assemblyFile);
                         }
 
-                        assemblyBuffer[pkg] = asmly;
+                        assemblyBuffer[assemblyFile] = assembly;
                     }
 
-                    targetType = asmly.GetType(dll);
+                    targetType = assembly.GetType(typeName);
 
                     if (t.IsGenericType)
                     {
@@ -110,8 +110,8 @@ namespace Alpha
                 }
                 else
                 {
-                    Assembly asmly = Assembly.GetExecutingAssembly();
-                    targetType = asmly.GetType(classFullName);
+                    Assembly assembly = Assembly.GetExecutingAssembly();
+                    targetType = assembly.GetType(classFullName);
 
                     if (constrcutorParameters != null)
                     {
