@@ -39,7 +39,7 @@ namespace Alpha
                                  0x001fffff, 0x003fffff, 0x007fffff, 0x00ffffff,
                                  0x01ffffff, 0x03ffffff, 0x07ffffff, 0x0fffffff,
                                  0x1fffffff, 0x3fffffff, 0x7fffffff, unchecked((int)0xffffffff) };
-            return (int)mask_array[length - 1];
+            return mask_array[length - 1];
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Alpha
                 uint a, b, c;
 
                 len = str.Length;
-                a = b = (uint)0x9e3779b9;
+                a = b = 0x9e3779b9;
                 c = 0;
                 loop = 0;
 

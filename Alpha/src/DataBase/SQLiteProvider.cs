@@ -57,7 +57,7 @@ namespace Alpha.DataBase
 
         public override DbDataReader ExecuteDataReader(string sql)
         {
-            return ExecuteDataReader(this.ConnectionString, sql, (DbParameter[])null, CommandBehavior.CloseConnection);
+            return ExecuteDataReader(this.ConnectionString, sql, null, CommandBehavior.CloseConnection);
         }
 
         public override DbDataReader ExecuteDataReader(string sql, DbParameter[] paramters)
@@ -67,7 +67,7 @@ namespace Alpha.DataBase
 
         public override DbDataReader ExecuteDataReader(string connectionString, string sql, CommandBehavior behavior)
         {
-            return ExecuteDataReader(connectionString, sql, (DbParameter[])null, behavior);
+            return ExecuteDataReader(connectionString, sql, null, behavior);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Alpha.DataBase
 
         public override int ExecuteNonQuery(string sql)
         {
-            return ExecuteNonQuery(this.ConnectionString, sql, (DbParameter[])null);
+            return ExecuteNonQuery(this.ConnectionString, sql, null);
         }
 
         public override int ExecuteNonQuery(string sql, DbParameter[] parameters)
@@ -106,7 +106,7 @@ namespace Alpha.DataBase
 
         public override int ExecuteNonQuery(string connectionString, string sql)
         {
-            return ExecuteNonQuery(connectionString, sql, (DbParameter[])null);
+            return ExecuteNonQuery(connectionString, sql, null);
         }
 
         public override int ExecuteNonQuery(string connectionString, string sql, DbParameter[] parameters)
@@ -129,7 +129,7 @@ namespace Alpha.DataBase
 
         public override DataTable ExecuteDataTable(string sql)
         {
-            return ExecuteDataTable(this.ConnectionString, sql, (DbParameter[])null);
+            return ExecuteDataTable(this.ConnectionString, sql, null);
         }
 
         public override DataTable ExecuteDataTable(string sql, DbParameter[] parameters)
@@ -139,7 +139,7 @@ namespace Alpha.DataBase
 
         public override DataTable ExecuteDataTable(string connectionString, string sql)
         {
-            return ExecuteDataTable(connectionString, sql, (DbParameter[])null);
+            return ExecuteDataTable(connectionString, sql, null);
         }
 
         public override DataTable ExecuteDataTable(string connectionString, string sql, DbParameter[] parameters)
@@ -155,7 +155,7 @@ namespace Alpha.DataBase
 
         public override object ExecuteScalar(string sql)
         {
-            return ExecuteScalar(this.ConnectionString, sql, (DbParameter[])null);
+            return ExecuteScalar(this.ConnectionString, sql, null);
         }
 
         public override object ExecuteScalar(string sql, DbParameter[] parameters)
@@ -170,7 +170,7 @@ namespace Alpha.DataBase
 
         public override object ExecuteScalar(string connectionString, string sql)
         {
-            return ExecuteScalar(connectionString, sql, (DbParameter[])null);
+            return ExecuteScalar(connectionString, sql, null);
         }
 
         /// <summary>

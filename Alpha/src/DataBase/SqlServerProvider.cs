@@ -58,7 +58,7 @@ namespace Alpha.DataBase
 
         public override DbDataReader ExecuteDataReader(string sql)
         {
-            return ExecuteDataReader(this.ConnectionString, sql, (DbParameter[])null, CommandBehavior.CloseConnection);
+            return ExecuteDataReader(this.ConnectionString, sql, null, CommandBehavior.CloseConnection);
         }
 
         public override DbDataReader ExecuteDataReader(string sql, DbParameter[] paramters)
@@ -68,7 +68,7 @@ namespace Alpha.DataBase
 
         public override DbDataReader ExecuteDataReader(string connectionString, string sql, CommandBehavior behavior)
         {
-            return ExecuteDataReader(connectionString, sql, (DbParameter[])null, behavior);
+            return ExecuteDataReader(connectionString, sql, null, behavior);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Alpha.DataBase
 
         public override int ExecuteNonQuery(string sql)
         {
-            return ExecuteNonQuery(this.ConnectionString, sql, (DbParameter[])null);
+            return ExecuteNonQuery(this.ConnectionString, sql, null);
         }
 
         public override int ExecuteNonQuery(string sql, DbParameter[] parameters)
@@ -131,7 +131,7 @@ namespace Alpha.DataBase
 
         public override int ExecuteNonQuery(string connectionString, string sql)
         {
-            return ExecuteNonQuery(connectionString, sql, (DbParameter[])null);
+            return ExecuteNonQuery(connectionString, sql, null);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Alpha.DataBase
 
         public override DataTable ExecuteDataTable(string sql)
         {
-            return ExecuteDataTable(this.ConnectionString, sql, (DbParameter[])null);
+            return ExecuteDataTable(this.ConnectionString, sql, null);
         }
 
         public override DataTable ExecuteDataTable(string sql, DbParameter[] parameters)
@@ -179,7 +179,7 @@ namespace Alpha.DataBase
 
         public override DataTable ExecuteDataTable(string connectionString, string sql)
         {
-            return ExecuteDataTable(connectionString, sql, (DbParameter[])null);
+            return ExecuteDataTable(connectionString, sql, null);
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace Alpha.DataBase
 
         public override object ExecuteScalar(string sql)
         {
-            return ExecuteScalar(this.ConnectionString, sql, (DbParameter[])null);
+            return ExecuteScalar(this.ConnectionString, sql, null);
         }
 
         public override object ExecuteScalar(string sql, DbParameter[] parameters)
@@ -221,7 +221,7 @@ namespace Alpha.DataBase
 
         public override object ExecuteScalar(string connectionString, string sql)
         {
-            return ExecuteScalar(connectionString, sql, (DbParameter[])null);
+            return ExecuteScalar(connectionString, sql, null);
         }
 
         public override object ExecuteScalar(string connectionString, string sql, DbParameter[] parameters)
