@@ -5,8 +5,6 @@ using System.Text;
 using MySql.Data.MySqlClient;
 using System.Data.Common;
 using System.Data;
-using System.CodeDom;
-using System.CodeDom.Compiler;
 using System.Data.OleDb;
 
 namespace Alpha.DataBase
@@ -354,8 +352,7 @@ namespace Alpha.DataBase
 
                 // The command keeps its parameters; the new text simply does not reference them.
                 command.CommandText = "select LAST_INSERT_ID()";
-                object id = null;
-                id = command.ExecuteScalar();
+                object id = command.ExecuteScalar();
 
                 if (id != null)
                 {
@@ -445,16 +442,12 @@ namespace Alpha.DataBase
                 String strField = null;
 
                 StringBuilder strCodeBuilder = new StringBuilder();
-                CodeCompileUnit compileUnit = new CodeCompileUnit();
-                CodeNamespace codeNamespace = new CodeNamespace(nameSpace);
-                compileUnit.Namespaces.Add(codeNamespace);
 
                 strCodeBuilder.AppendLine("using System;");
                 strCodeBuilder.AppendLine("using Alpha.DataBase.ORM;");
                 strCodeBuilder.AppendLine("using MySql.Data.MySqlClient;");
                 strCodeBuilder.AppendLine("namespace " + nameSpace + " {");
 
-                MySqlParameter[] parameters = new MySqlParameter[reader.FieldCount];
                 strCodeBuilder.AppendLineWithTab("public class " + objName + " : EntityBase<" + objName + ">");
                 strCodeBuilder.AppendLineWithTab("{");
 

@@ -206,8 +206,8 @@ namespace Alpha.DataBase
                 cmd.ExecuteNonQuery();
 
                 cmd.CommandText = "select last_insert_rowid()";
-                object temp = cmd.ExecuteScalar();
-                if (temp != null && uint.TryParse(temp.ToString(), out result))
+                object id = cmd.ExecuteScalar();
+                if (id != null && uint.TryParse(id.ToString(), out result))
                 {
                     return result;
                 }

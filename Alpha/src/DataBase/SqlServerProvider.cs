@@ -293,11 +293,10 @@ namespace Alpha.DataBase
 
                 // A later batch is a new scope, where SCOPE_IDENTITY() would be NULL.
                 cmd.CommandText = sql + ";select SCOPE_IDENTITY()";
-                object temp = null;
-                temp = cmd.ExecuteScalar();
-                if (temp != null)
+                object id = cmd.ExecuteScalar();
+                if (id != null)
                 {
-                    if (uint.TryParse(temp.ToString(), out result))
+                    if (uint.TryParse(id.ToString(), out result))
                     {
                         return result;
                     }
