@@ -270,8 +270,8 @@ namespace Alpha
         public static string Sha256Hash(this string str)
         {
             HashAlgorithm hm = new SHA256Managed();
-            byte[] encryptionString = Encoding.UTF8.GetBytes(str);
-            byte[] hash = hm.ComputeHash(encryptionString);
+            byte[] bytes = Encoding.UTF8.GetBytes(str);
+            byte[] hash = hm.ComputeHash(bytes);
            
              StringBuilder sb = new StringBuilder(hash.Length * 2);
              foreach (byte b in hash)
